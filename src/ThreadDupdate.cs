@@ -20,7 +20,8 @@ namespace ELNOVO
         /// <summary>
         /// These statics are shared by all instances. readynum counts sessions that have ended,
         /// susnum counts successful uploads, and processnum/processmax are the current file
-        /// position and file length for the progress bar.
+        /// position and file length for the progress bar. Sessions run on parallel threads, so
+        /// readynum and susnum change only through Interlocked.
         /// </summary>
         public static int readynum;//防止进程处理速度极不平衡，产生进度条回跳
         public static int susnum;
@@ -41,6 +42,22 @@ namespace ELNOVO
             ftdiDeviceCount = 0;
             inputfilename = inputfile.Trim().ToString();
             return 1;
+        }
+
+        /// <summary>
+        /// Opens the update file for reading, or returns null when it does not exist or cannot be
+        /// opened, so that the session reports it and still ends the device session.
+        /// </summary>
+        private System.IO.FileStream openinputfile()
+        {
+            try
+            {
+                return System.IO.File.Open(inputfilename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>
@@ -182,14 +199,14 @@ namespace ELNOVO
             if (ftStatus != FTDI.FT_STATUS.FT_OK)
             {
                 System.Windows.Forms.MessageBox.Show("Failed to get number of devices (error: " + ftStatus.ToString() + ")");
-                readynum++;
+                Interlocked.Increment(ref readynum);
                 Thread.Sleep(100);
                 return;
             }
             else if (ftdiDeviceCount == 0)
             {
                 System.Windows.Forms.MessageBox.Show("Failed to get device list,because the number is ");
-                readynum++;
+                Interlocked.Increment(ref readynum);
                 Thread.Sleep(100);
                 return;
             }
@@ -199,7 +216,7 @@ namespace ELNOVO
                 ftStatus = myFtdiDevice.GetDeviceList(ftdiDeviceList);
                 if (ftStatus != FTDI.FT_STATUS.FT_OK)
                 {
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     Thread.Sleep(100);
                     return;
                 }
@@ -214,7 +231,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to open device (error: " + ftStatus.ToString() + "；And device serialnumber is:" + ftdiDeviceList[index].SerialNumber + ")。");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     Thread.Sleep(100);
                     return;
                 }
@@ -225,7 +242,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set Baud rate (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     Thread.Sleep(100);
                     return;
                 }
@@ -235,7 +252,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set data characteristics (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     Thread.Sleep(100);
                     return;
                 }
@@ -245,7 +262,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set timeouts (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     Thread.Sleep(100);
                     return;
                 }
@@ -260,7 +277,7 @@ namespace ELNOVO
                     System.Windows.Forms.MessageBox.Show("Failed to open device!");
                     Thread.Sleep(100);
                     ftStatus = myFtdiDevice.Close();                   //此处未关机
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     Thread.Sleep(100);
                     return;
                 }
@@ -278,7 +295,7 @@ namespace ELNOVO
                 byte[] buffer = new byte[264];
                 byte[] bufferdelete = new byte[264];
 
-                System.IO.FileStream readstream = System.IO.File.Open(inputfilename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                System.IO.FileStream readstream = openinputfile();
                 if (readstream == null)
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to open update file! Please make sure the file exists.");
@@ -339,15 +356,15 @@ namespace ELNOVO
                         else
                         {
                             System.Windows.Forms.MessageBox.Show("update fail,please try again:" + byteread);
-                            // On failure susnum is lowered here, and the susnum++ after the loop
+                            // On failure susnum is lowered here, and the increment after the loop
                             // raises it again. A failed run therefore leaves susnum unchanged, and
                             // a full run adds one.
-                            susnum--;
+                            Interlocked.Decrement(ref susnum);
                             break;
                         }
                         processnum = (int)readstream.Position;
                     } while (byteread > 0);
-                    susnum++;
+                    Interlocked.Increment(ref susnum);
                 }
                 if (null != readstream)
                     readstream.Close();
@@ -363,7 +380,7 @@ namespace ELNOVO
                 }
                 ftStatus = myFtdiDevice.Close();
             }
-            readynum++;
+            Interlocked.Increment(ref readynum);
             Thread.Sleep(100);
         }
         /// <summary>
@@ -376,14 +393,14 @@ namespace ELNOVO
             if (ftStatus != FTDI.FT_STATUS.FT_OK)
             {
                 System.Windows.Forms.MessageBox.Show("Failed to get number of devices (error: " + ftStatus.ToString() + ")");
-                readynum++;
+                Interlocked.Increment(ref readynum);
                 System.Threading.Thread.Sleep(100);
                 return;
             }
             else if (ftdiDeviceCount == 0)
             {
                 System.Windows.Forms.MessageBox.Show("Failed to get number of devices (error " + ftStatus.ToString() + ")");
-                readynum++;
+                Interlocked.Increment(ref readynum);
                 System.Threading.Thread.Sleep(100);
                 return;
             }
@@ -400,7 +417,7 @@ namespace ELNOVO
                 if (ftStatus != FTDI.FT_STATUS.FT_OK)
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to open device (error " + ftStatus.ToString() + ")");
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -409,7 +426,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set Baud rate (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -419,7 +436,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set data characteristics (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -428,7 +445,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set timeouts (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -441,7 +458,7 @@ namespace ELNOVO
                     System.Windows.Forms.MessageBox.Show("Failed to open device!");
                     Thread.Sleep(100);
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -467,7 +484,7 @@ namespace ELNOVO
                     byte[] buffer = new byte[512];
                     byte[] bufferdelete = new byte[512];
 
-                    System.IO.FileStream readstream = System.IO.File.Open(inputfilename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                    System.IO.FileStream readstream = openinputfile();
                     if (readstream == null)
                     {
                         System.Windows.Forms.MessageBox.Show("Failed to open update file! Please make sure the file exists.");
@@ -518,7 +535,7 @@ namespace ELNOVO
                             else
                             {
                                 System.Windows.Forms.MessageBox.Show("update fail,please try again:" + errorcnt);
-                                susnum--;
+                                Interlocked.Decrement(ref susnum);
                                 break;
                             }
                             //写Flash
@@ -526,8 +543,8 @@ namespace ELNOVO
                         } while (byteread > 0);//小于512BYTE时一般意味着读文件结束
 
                         // Reached both after a full upload and after a failed block. See the
-                        // balancing susnum-- inside the loop.
-                        susnum++;
+                        // balancing decrement inside the loop.
+                        Interlocked.Increment(ref susnum);
                     }
                     if (null != readstream)
                         readstream.Close();
@@ -540,7 +557,7 @@ namespace ELNOVO
                 }
                 ftStatus = myFtdiDevice.Close();
             }
-            readynum++;
+            Interlocked.Increment(ref readynum);
             System.Threading.Thread.Sleep(100);
         }
 
@@ -554,14 +571,14 @@ namespace ELNOVO
             if (ftStatus != FTDI.FT_STATUS.FT_OK)
             {
                 System.Windows.Forms.MessageBox.Show("Failed to get number of devices (error: " + ftStatus.ToString() + ")");
-                readynum++;
+                Interlocked.Increment(ref readynum);
                 System.Threading.Thread.Sleep(100);
                 return;
             }
             else if (ftdiDeviceCount == 0)
             {
                 System.Windows.Forms.MessageBox.Show("Failed to get number of devices (error " + ftStatus.ToString() + ")");
-                readynum++;
+                Interlocked.Increment(ref readynum);
                 System.Threading.Thread.Sleep(100);
                 return;
             }
@@ -577,7 +594,7 @@ namespace ELNOVO
                 if (ftStatus != FTDI.FT_STATUS.FT_OK)
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to open device (error " + ftStatus.ToString() + ")");
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -586,7 +603,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set Baud rate (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -596,7 +613,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set data characteristics (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -605,7 +622,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set timeouts (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -618,7 +635,7 @@ namespace ELNOVO
                     System.Windows.Forms.MessageBox.Show("Failed to open device!");
                     Thread.Sleep(100);
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -635,7 +652,7 @@ namespace ELNOVO
                 byte[] buffer = new byte[64];
                 byte[] bufferdelete = new byte[64];
 
-                System.IO.FileStream readstream = System.IO.File.Open(inputfilename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                System.IO.FileStream readstream = openinputfile();
                 if (readstream == null)
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to open update file! Please make sure the file exists.");
@@ -685,14 +702,14 @@ namespace ELNOVO
                         else
                         {
                             System.Windows.Forms.MessageBox.Show("update fail,please try again");
-                            susnum--;
+                            Interlocked.Decrement(ref susnum);
                             break;
                         }
                         //写Flash
                         processnum = (int)readstream.Position;
                     } while (byteread > 0);//小于64BYTE时一般意味着读文件结束
 
-                    susnum++;
+                    Interlocked.Increment(ref susnum);
                 }
                 if (null != readstream)
                     readstream.Close();
@@ -705,7 +722,7 @@ namespace ELNOVO
                 }
                 ftStatus = myFtdiDevice.Close();
             }
-            readynum++;
+            Interlocked.Increment(ref readynum);
             System.Threading.Thread.Sleep(100);
         }
         /// <summary>
@@ -718,14 +735,14 @@ namespace ELNOVO
             if (ftStatus != FTDI.FT_STATUS.FT_OK)
             {
                 System.Windows.Forms.MessageBox.Show("Failed to get number of devices (error: " + ftStatus.ToString() + ")");
-                readynum++;
+                Interlocked.Increment(ref readynum);
                 System.Threading.Thread.Sleep(100);
                 return;
             }
             else if (ftdiDeviceCount == 0)
             {
                 System.Windows.Forms.MessageBox.Show("Failed to get number of devices (error " + ftStatus.ToString() + ")");
-                readynum++;
+                Interlocked.Increment(ref readynum);
                 System.Threading.Thread.Sleep(100);
                 return;
             }
@@ -740,7 +757,7 @@ namespace ELNOVO
                 if (ftStatus != FTDI.FT_STATUS.FT_OK)
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to open device (error " + ftStatus.ToString() + ")");
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -749,7 +766,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set Baud rate (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -759,7 +776,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set data characteristics (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -768,7 +785,7 @@ namespace ELNOVO
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to set timeouts (error " + ftStatus.ToString() + ")");
                     ftStatus = myFtdiDevice.Close();
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -781,7 +798,7 @@ namespace ELNOVO
                     System.Windows.Forms.MessageBox.Show("Failed to open device!");
                     Thread.Sleep(100);
                     ftStatus = myFtdiDevice.Close();                   //此处未关机
-                    readynum++;
+                    Interlocked.Increment(ref readynum);
                     System.Threading.Thread.Sleep(100);
                     return;
                 }
@@ -799,7 +816,7 @@ namespace ELNOVO
                 byte[] buffer = new byte[264];
                 byte[] bufferdelete = new byte[264];
 
-                System.IO.FileStream readstream = System.IO.File.Open(inputfilename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                System.IO.FileStream readstream = openinputfile();
                 if (readstream == null)
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to open update file! Please make sure the file exists.");
@@ -846,7 +863,7 @@ namespace ELNOVO
                         else
                         {
                             System.Windows.Forms.MessageBox.Show("update fail,please try again:" + errorcnt);
-                            susnum--;
+                            Interlocked.Decrement(ref susnum);
                             break;
                         }
                         // currentbyte is already big-endian here, so [0] is the high byte. For
@@ -881,14 +898,14 @@ namespace ELNOVO
                         else
                         {
                             System.Windows.Forms.MessageBox.Show("update fail,please try again 后" + errorcnt);
-                            susnum--;
+                            Interlocked.Decrement(ref susnum);
                             break;
                         }
                         // Progress updates only after both halves are acknowledged, so it advances
                         // 528 bytes at a time.
                         processnum = (int)readstream.Position;
                     } while (byteread > 0);
-                    susnum++;
+                    Interlocked.Increment(ref susnum);
                 }
                 if (null != readstream)
                     readstream.Close();
@@ -902,7 +919,7 @@ namespace ELNOVO
                 }
                 ftStatus = myFtdiDevice.Close();
             }
-            readynum++;
+            Interlocked.Increment(ref readynum);
             System.Threading.Thread.Sleep(100);
         }
 

@@ -72,6 +72,31 @@ namespace ELNOVO.Tests
         }
 
         [Fact]
+        public void NT200TroubleCodesReportAMissingFileAndStillEnd()
+        {
+            Environment.SetEnvironmentVariable("FTD2XX_DEVICES", "NT200");
+            File.Delete(file);
+            ThreadDupdate.readynum = 0;
+            ThreadDupdate.susnum = 0;
+            ThreadDupdate session = new ThreadDupdate();
+            session.ThreadDupdateset(0, 1, file);
+            Thread worker = new Thread(session.ThreadNT200DTCProc) { IsBackground = true };
+            worker.Start();
+            // The session tells of the missing file in a MessageBox, which the test closes.
+            Form box = null;
+            for (int i = 0; i < 600 && box == null; i++)
+            {
+                Thread.Sleep(100);
+                box = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            }
+            Assert.NotNull(box);
+            box.Invoke((MethodInvoker)box.Close);
+            Assert.True(worker.Join(60000));
+            Assert.Equal(1, ThreadDupdate.readynum);
+            Assert.Equal(0, ThreadDupdate.susnum);
+        }
+
+        [Fact]
         public void NT200ProgramReachesEveryDevice()
         {
             Upload("NT200,NT200", s => s.ThreadNT200PROGRAMProc, 512);
