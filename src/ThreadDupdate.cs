@@ -289,7 +289,7 @@ namespace ELNOVO
                 byte[] currentbyte = new byte[2];
                 byte[] programstart = new byte[271];
                 byte chksum = 0;
-                int errorcnt = 0;
+                int ackcnt = 0;
 
                 openDTC.CopyTo(programstart, 0);
                 byte[] buffer = new byte[264];
@@ -347,11 +347,10 @@ namespace ELNOVO
                         buffer.CopyTo(programstart, 6);
                         currentnumber++;
 
-                        // Only one attempt is made per block. errorcnt counts acknowledged blocks
-                        // despite its name.
+                        // Only one attempt is made per block. ackcnt counts acknowledged blocks.
                         if (1 == deviceup(programstart, 1, 50))
                         {
-                            errorcnt++;
+                            ackcnt++;
                         }
                         else
                         {
@@ -478,7 +477,7 @@ namespace ELNOVO
                     byte[] currentbyte = new byte[2];
                     byte[] programstart = new byte[519];
                     byte chksum = 0;
-                    int errorcnt = 0;
+                    int ackcnt = 0;
 
                     programFLASH.CopyTo(programstart, 0);
                     byte[] buffer = new byte[512];
@@ -530,11 +529,11 @@ namespace ELNOVO
                             // Uses 100 ms polling per block, with a single attempt.
                             if (1 == deviceup(programstart, 1, 100))
                             {
-                                errorcnt++;
+                                ackcnt++;
                             }
                             else
                             {
-                                System.Windows.Forms.MessageBox.Show("update fail,please try again:" + errorcnt);
+                                System.Windows.Forms.MessageBox.Show("update fail,please try again:" + ackcnt);
                                 Interlocked.Decrement(ref susnum);
                                 break;
                             }
@@ -646,7 +645,7 @@ namespace ELNOVO
                 byte[] currentbyte = new byte[2];
                 byte[] programstart = new byte[71];
                 byte chksum = 0;
-                int errorcnt = 0;
+                int ackcnt = 0;
 
                 programFLASH.CopyTo(programstart, 0);
                 byte[] buffer = new byte[64];
@@ -697,7 +696,7 @@ namespace ELNOVO
 
                         if (1 == deviceup(programstart, 1, 100))
                         {
-                            errorcnt++;
+                            ackcnt++;
                         }
                         else
                         {
@@ -810,7 +809,7 @@ namespace ELNOVO
                 byte[] currentbyte = new byte[2];
                 byte[] programstart = new byte[271];
                 byte chksum = 0;
-                int errorcnt = 0;
+                int ackcnt = 0;
 
                 openDTC.CopyTo(programstart, 0);
                 byte[] buffer = new byte[264];
@@ -858,11 +857,11 @@ namespace ELNOVO
 
                         if (1 == deviceup(programstart, 1, 100))
                         {
-                            errorcnt++;
+                            ackcnt++;
                         }
                         else
                         {
-                            System.Windows.Forms.MessageBox.Show("update fail,please try again:" + errorcnt);
+                            System.Windows.Forms.MessageBox.Show("update fail,please try again:" + ackcnt);
                             Interlocked.Decrement(ref susnum);
                             break;
                         }
@@ -893,11 +892,11 @@ namespace ELNOVO
 
                         if (1 == deviceup(programstart, 1, 100))
                         {
-                            errorcnt++;
+                            ackcnt++;
                         }
                         else
                         {
-                            System.Windows.Forms.MessageBox.Show("update fail,please try again 后" + errorcnt);
+                            System.Windows.Forms.MessageBox.Show("update fail,please try again 后" + ackcnt);
                             Interlocked.Decrement(ref susnum);
                             break;
                         }
