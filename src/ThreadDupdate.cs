@@ -106,12 +106,12 @@ namespace ELNOVO
         private int deviceup(byte[] dataToWrite, uint writecount, int sleeptime)
         {
             uint numBytes = 0;
-            uint lengh = 0;
+            uint cachelength = 0;
             uint numBytesWritten = 0;
             uint numBytesRead = 0;
 
             // Replies are collected here across reads and across retries, so a pattern split over
-            // two reads is still found. lengh is never reset inside the outer loop.
+            // two reads is still found. cachelength is never reset inside the outer loop.
             byte[] cache = new byte[1000];
             byte[] dataRead = null;
             byte[] trueans = { 0x55, 0xAA, 0x4F, 0x4B };
@@ -163,10 +163,10 @@ namespace ELNOVO
                     }
                     // The cache is only appended while the total stays under 1000 bytes. Once a
                     // reply would reach that size, the method stops retrying and returns 0.
-                    if ((lengh + numBytesRead) < 1000)
+                    if ((cachelength + numBytesRead) < 1000)
                     {
-                        dataRead.CopyTo(cache, (int)lengh);
-                        lengh += numBytesRead;
+                        dataRead.CopyTo(cache, (int)cachelength);
+                        cachelength += numBytesRead;
                     }
                     else
                     {
@@ -267,7 +267,7 @@ namespace ELNOVO
                     return;
                 }
                 byte[] dataToWrite = System.Text.Encoding.ASCII.GetBytes("NT200");
-                byte[] clearfalsh = { 0x55, 0xAA, 0x44, 0x45 };
+                byte[] clearflash = { 0x55, 0xAA, 0x44, 0x45 };
                 byte[] openDTC = { 0x55, 0xAA, 0x41, 0x74 };
 
                 // Sends the model name as a handshake, with up to two attempts at 100 ms polling.
@@ -449,7 +449,7 @@ namespace ELNOVO
                     return;
                 }
                 byte[] dataToWrite = System.Text.Encoding.ASCII.GetBytes("NT200");
-                byte[] clearfalsh = { 0x55, 0xAA, 0x44, 0x45 };
+                byte[] clearflash = { 0x55, 0xAA, 0x44, 0x45 };
                 byte[] programFLASH = { 0x55, 0xAA, 0x50, 0x47 };
 
                 if (1 != deviceup(dataToWrite, 2, 100))
@@ -464,7 +464,7 @@ namespace ELNOVO
 
                 // The flash must be cleared with an OK reply before any block is written. If the
                 // clear fails, no data is sent, but the end frame is still sent.
-                if (1 != deviceup(clearfalsh, 1, 2000))
+                if (1 != deviceup(clearflash, 1, 2000))
                 {
                     System.Windows.Forms.MessageBox.Show("Failed to clear device memory! Please make sure the flash memory is in good condition.");
                     Thread.Sleep(100);
@@ -626,7 +626,7 @@ namespace ELNOVO
                     return;
                 }
                 byte[] dataToWrite = System.Text.Encoding.ASCII.GetBytes("NT300");
-                byte[] clearfalsh = { 0x55, 0xAA, 0x44, 0x45 };
+                byte[] clearflash = { 0x55, 0xAA, 0x44, 0x45 };
                 byte[] programFLASH = { 0x55, 0xAA, 0x50, 0x47 };
 
                 if (1 != deviceup(dataToWrite, 2, 100))
@@ -789,7 +789,7 @@ namespace ELNOVO
                     return;
                 }
                 byte[] dataToWrite = System.Text.Encoding.ASCII.GetBytes("NT300");
-                byte[] clearfalsh = { 0x55, 0xAA, 0x44, 0x45 };
+                byte[] clearflash = { 0x55, 0xAA, 0x44, 0x45 };
                 byte[] openDTC = { 0x55, 0xAA, 0x41, 0x54 };
 
                 if (1 != deviceup(dataToWrite, 2, 100))
