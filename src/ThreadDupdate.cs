@@ -267,7 +267,6 @@ namespace ELNOVO
                     return;
                 }
                 byte[] dataToWrite = System.Text.Encoding.ASCII.GetBytes("NT200");
-                byte[] clearflash = { 0x55, 0xAA, 0x44, 0x45 };
                 byte[] openDTC = { 0x55, 0xAA, 0x41, 0x74 };
 
                 // Sends the model name as a handshake, with up to two attempts at 100 ms polling.
@@ -293,7 +292,6 @@ namespace ELNOVO
 
                 openDTC.CopyTo(programstart, 0);
                 byte[] buffer = new byte[264];
-                byte[] bufferdelete = new byte[264];
 
                 System.IO.FileStream readstream = openinputfile();
                 if (readstream == null)
@@ -481,7 +479,6 @@ namespace ELNOVO
 
                     programFLASH.CopyTo(programstart, 0);
                     byte[] buffer = new byte[512];
-                    byte[] bufferdelete = new byte[512];
 
                     System.IO.FileStream readstream = openinputfile();
                     if (readstream == null)
@@ -626,7 +623,6 @@ namespace ELNOVO
                     return;
                 }
                 byte[] dataToWrite = System.Text.Encoding.ASCII.GetBytes("NT300");
-                byte[] clearflash = { 0x55, 0xAA, 0x44, 0x45 };
                 byte[] programFLASH = { 0x55, 0xAA, 0x50, 0x47 };
 
                 if (1 != deviceup(dataToWrite, 2, 100))
@@ -649,7 +645,6 @@ namespace ELNOVO
 
                 programFLASH.CopyTo(programstart, 0);
                 byte[] buffer = new byte[64];
-                byte[] bufferdelete = new byte[64];
 
                 System.IO.FileStream readstream = openinputfile();
                 if (readstream == null)
@@ -789,7 +784,6 @@ namespace ELNOVO
                     return;
                 }
                 byte[] dataToWrite = System.Text.Encoding.ASCII.GetBytes("NT300");
-                byte[] clearflash = { 0x55, 0xAA, 0x44, 0x45 };
                 byte[] openDTC = { 0x55, 0xAA, 0x41, 0x54 };
 
                 if (1 != deviceup(dataToWrite, 2, 100))
@@ -813,7 +807,6 @@ namespace ELNOVO
 
                 openDTC.CopyTo(programstart, 0);
                 byte[] buffer = new byte[264];
-                byte[] bufferdelete = new byte[264];
 
                 System.IO.FileStream readstream = openinputfile();
                 if (readstream == null)
