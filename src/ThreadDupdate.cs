@@ -40,7 +40,7 @@ namespace ELNOVO
             index = number;
             totalcnt = total;
             ftdiDeviceCount = 0;
-            inputfilename = inputfile.Trim().ToString();
+            inputfilename = inputfile.Trim();
             return 1;
         }
 
@@ -339,7 +339,7 @@ namespace ELNOVO
                         chksum = 0;
                         for (int i = 0; i < 264; i++)
                         {
-                            chksum += (byte)buffer[i];
+                            chksum += buffer[i];
                         }
                         programstart[270] = chksum;
                         buffer.CopyTo(programstart, 6);
@@ -517,7 +517,7 @@ namespace ELNOVO
                             chksum = 0;
                             for (int i = 0; i < 512; i++)
                             {
-                                chksum += (byte)buffer[i];
+                                chksum += buffer[i];
                             }
                             programstart[518] = chksum;
                             buffer.CopyTo(programstart, 6);
@@ -683,7 +683,7 @@ namespace ELNOVO
                         chksum = 0;
                         for (int i = 0; i < 64; i++)
                         {
-                            chksum += (byte)buffer[i];
+                            chksum += buffer[i];
                         }
                         programstart[70] = chksum;
                         buffer.CopyTo(programstart, 6);
@@ -842,7 +842,7 @@ namespace ELNOVO
                         chksum = 0;
                         for (int i = 0; i < 264; i++)
                         {
-                            chksum += (byte)buffer[i];
+                            chksum += buffer[i];
                         }
                         programstart[270] = chksum;
                         buffer.CopyTo(programstart, 6);
@@ -878,7 +878,7 @@ namespace ELNOVO
                         chksum = 0;
                         for (int j = 0; j < 264; j++)
                         {
-                            chksum += (byte)buffer[j];
+                            chksum += buffer[j];
                         }
                         programstart[270] = chksum;
                         buffer.CopyTo(programstart, 6);
